@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The tests share the engine's static state (singletons, static events, PlayerPrefs), so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class RuleTests
+{
+    static T Add<T>(string name) where T : Component, new() => new GameObject(name).AddComponent<T>();
+
+    [Fact]
+    public void CheckpointAddsItsSecondsOnceUntilAnotherIsPassed()
+    {
+        PlayerLoop.Clear();
+        PlayerStats stats = Add<PlayerStats>("Stats");
+        Checkpoint first = Add<Checkpoint>("First"), second = Add<Checkpoint>("Second");
+        first.baseSeconds = 30;
+        second.baseSeconds = 20;
+        stats.checkpoints = new[] { first, second };
+
+        stats.ResetCheckpoints();
+        Assert.Equal(30, stats.checkPointTime);
+        stats.TryToCheckPoint(second);
+        stats.TryToCheckPoint(second);
+        Assert.Equal(50, stats.checkPointTime);
+        stats.TryToCheckPoint(first);
+        Assert.Equal(80, stats.checkPointTime);
+
+        stats.score = 12;
+        stats.ResetCheckpoints();
+        Assert.Equal(30, stats.checkPointTime);
+        Assert.Equal(0, stats.score);
+        stats.TryToCheckPoint(first);
+        Assert.Equal(60, stats.checkPointTime);
+    }
+
+    [Fact]
+    public void NextIntersectionTurnsBackOnlyAtADeadEndAndGivesTheBendsDirection()
+    {
+        PlayerLoop.Clear();
+        // a - b - c, where the road from b to c is a bend listed from b's end; c is a dead end.
+        IntersectionsController controller = Add<IntersectionsController>("Intersections");
+        Intersection a = Add<Intersection>("a"), b = Add<Intersection>("b"), c = Add<Intersection>("c");
+        b.transform.position = new Vector3(10, 0, 0);
+        c.transform.position = new Vector3(20, 0, 10);
+        a.roads = new[] { b };
+        a.roadBends = new[] { -1 };
+        b.roads = new[] { a, c };
+        b.roadBends = new[] { -1, 0 };
+        c.roads = new[] { b };
+        c.roadBends = new[] { 0 };
+        controller.intersections = new[] { a, b, c };
+        controller.bends.Add(new List<Vector3> { new Vector3(12, 0, 0), new Vector3(18, 0, 8) });
+
+        var bendStarts = new List<bool>();
+        for (int i = 0; i < 20; i++)
+            Assert.Same(c, controller.NextRandomIntersection(a, b, (id, start) => bendStarts.Add(start)));
+        Assert.Equal(20, bendStarts.Count);
+        Assert.DoesNotContain(true, bendStarts);
+
+        bendStarts.Clear();
+        Assert.Same(b, controller.NextRandomIntersection(b, c, (id, start) => bendStarts.Add(start)));
+        Assert.Equal(new[] { true }, bendStarts);
+        Assert.Same(b, controller.NearestIntersection(new Vector3(9, 0, 1)));
+    }
+}
