@@ -177,7 +177,7 @@ public static class Scene
         }
         GameObject carCamera = Make("Car camera", null, new Vector3(40, 6, -25));
         carCamera.AddComponent<Camera>();
-        carCamera.AddComponent<CarCamera>().target = cars[0];
+        carCamera.AddComponent<CarCamera>().target = cars[1];
 
         // The ambient sound zone lies across the road from intersection 0 to 1.
         GameObject zone = Make("Ambient sound zone", null, new Vector3(60, 0, -20));

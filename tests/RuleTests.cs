@@ -7,6 +7,8 @@ using Xunit;
 
 public class RuleTests
 {
+    static GameManager Game => GameManager.instance;
+    static GUIController Gui => GUIController.instance;
     static T Add<T>(string name) where T : Component, new() => new GameObject(name).AddComponent<T>();
 
     [Fact]
@@ -63,5 +65,61 @@ public class RuleTests
         Assert.Same(b, controller.NextRandomIntersection(b, c, (id, start) => bendStarts.Add(start)));
         Assert.Equal(new[] { true }, bendStarts);
         Assert.Same(b, controller.NearestIntersection(new Vector3(9, 0, 1)));
+    }
+
+    [Theory]
+    [InlineData(true, 2, true, 2)]
+    [InlineData(false, -1, false, -1)]
+    [InlineData(false, 2, false, 1)]
+    [InlineData(false, 0, true, 0)]
+    public void GameOverEndsTheRunOnlyWhenTimeIsUpOrNoProtectionIsLeft(bool timeUp, int protections, bool summary, int protectionsAfter)
+    {
+        BikeBehaviour bike = JobTests.StartRun();
+        Game.CrashProtections = protections;
+        if (timeUp)
+            PlayerStats.instance.checkPointTime = 0;
+        Gui.GameOver();
+        PlayerLoop.Run(1.1f);
+        Assert.Equal(summary, Gui.panelSummary.activeSelf);
+        Assert.Equal(summary, bike == null);
+        Assert.Equal(protectionsAfter, Game.CrashProtections);
+    }
+
+    [Fact]
+    public void CountdownReachingZeroEndsTheRun()
+    {
+        JobTests.StartRun();
+        Game.CrashProtections = -1;
+        PlayerStats.instance.checkPointTime = 0.1f;
+        PlayerLoop.Run(0.2f);
+        Assert.True(Gui.panelSummary.activeSelf);
+        Assert.True(Game.bike == null);
+        Assert.Equal(0, PlayerStats.instance.checkPointTime);
+    }
+
+    [Fact]
+    public void BrakeFromAStandstillBacksUpAndLettingGoStops()
+    {
+        BikeBehaviour bike = JobTests.StartRun();
+        JobTests.Touch.brake = true;
+        PlayerLoop.Run(1);
+        Assert.Equal(bike.backwardSpeed, bike.speed);
+        Assert.True(bike.transform.position.z < 0);
+        JobTests.Touch.brake = false;
+        PlayerLoop.Run(0.1f);
+        Assert.Equal(0, bike.speed);
+    }
+
+    [Fact]
+    public void LockedRiderShowsUnlockAndStartsNothing()
+    {
+        Scene.Build();
+        Game.unlockedAstronauts[2] = false;
+        Gui.NextCar3();
+        Assert.True(Gui.ButtonLstCar.transform.FindChild("Button - Unlock").gameObject.activeSelf);
+        Assert.True(Gui.LoadingLstCar.transform.FindChild("Bike 2").FindChild("Label").gameObject.activeSelf);
+        Game.StartGame();
+        Assert.True(Game.bike == null);
+        Assert.True(Gui.panelMenu.activeSelf && !Gui.panelGame.activeSelf);
     }
 }
