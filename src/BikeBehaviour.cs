@@ -256,9 +256,7 @@ public class BikeBehaviour : MonoBehaviour
         {
             float maxPitch;
             float pitchChangeTime;
-            // Brake also counts as 1 here, so the accelerating == -1 branch below is never
-            // reached.
-            float accelerating = PlayerInput.instance.accelerate ? 1 : PlayerInput.instance.brake ? 1 : 0;
+            float accelerating = PlayerInput.instance.accelerate ? 1 : PlayerInput.instance.brake ? -1 : 0;
             engineAccelSound.volume = 0;
             if (accelerating == 1 && currentAcceleration != 0)
             {

@@ -112,8 +112,6 @@ public class CarAI : MonoBehaviour
             {
                 if (hit.transform.tag == "Car")
                 {
-                    // avoidingCar is never set true in this file, so every detected car triggers
-                    // CarInFront.
                     if (!avoidingCar)
                         CarInFront(hit.transform.forward);
                 }
@@ -134,6 +132,7 @@ public class CarAI : MonoBehaviour
         if (Vector3.Angle(_transform.forward, forward) > 100f)
         {
             _rigidbody.AddForce(_transform.right * 50, ForceMode.Acceleration);
+            avoidingCar = true;
             carController.steer = 1;
             Invoke("DelayedAvoidanceFinish", 1.0f);
         }

@@ -122,4 +122,37 @@ public class RuleTests
         Assert.True(Game.bike == null);
         Assert.True(Gui.panelMenu.activeSelf && !Gui.panelGame.activeSelf);
     }
+
+    [Fact]
+    public void BrakingWhileSlowingTakesTheEngineVolumeDown()
+    {
+        BikeBehaviour bike = JobTests.StartRun();
+        JobTests.Touch.accelerate = true;
+        PlayerLoop.Run(3);
+        JobTests.Touch.accelerate = false;
+        JobTests.Touch.brake = true;
+        PlayerLoop.Run(0.3f);
+        Assert.True(bike.speed > 0);
+        Assert.Equal(0.3f, bike.engineSound.volume, 1);
+    }
+
+    [Fact]
+    public void OneOncomingCarGivesOneSwerve()
+    {
+        Scene.Build();
+        var car = (CarAI)Object.FindObjectOfType(typeof(CarAI));
+        Transform oncoming = ((CarCamera)Object.FindObjectOfType(typeof(CarCamera))).target;
+        PlayerLoop.Run(3);
+        oncoming.GetComponent<CarAI>().waiting = true;
+        oncoming.position = car.transform.position + car.transform.forward * 8;
+        oncoming.rotation = Quaternion.LookRotation(-car.transform.forward);
+        Vector3 right = car.transform.right;
+        CarController controller = car.GetComponent<CarController>();
+        for (int frame = 0; frame < 50 && controller.steer != 1; frame++)
+            PlayerLoop.Run(0.02f);
+        Assert.Equal(1, controller.steer);
+
+        PlayerLoop.Run(0.2f);
+        Assert.InRange(Vector3.Dot(car.rigidbody.velocity, right), -0.3f, 0.3f);
+    }
 }
