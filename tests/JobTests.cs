@@ -170,7 +170,7 @@ public class JobTests
     {
         var log = new StringWriter();
         System.Console.SetOut(log);
-        BikeBehaviour bike = StartRun();
+        StartRun();
         Game.CrashProtections = 0;
         Touch.accelerate = true;
         Assert.True(RunUntil(() => Gui.panelSummary.activeSelf));

@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static JobTests;
 
 // The tests share the engine's static state (singletons, static events, PlayerPrefs), so they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class RuleTests
 {
-    static GameManager Game => GameManager.instance;
-    static GUIController Gui => GUIController.instance;
     static T Add<T>(string name) where T : Component, new() => new GameObject(name).AddComponent<T>();
 
     [Fact]
@@ -74,7 +73,7 @@ public class RuleTests
     [InlineData(false, 0, true, 0)]
     public void GameOverEndsTheRunOnlyWhenTimeIsUpOrNoProtectionIsLeft(bool timeUp, int protections, bool summary, int protectionsAfter)
     {
-        BikeBehaviour bike = JobTests.StartRun();
+        BikeBehaviour bike = StartRun();
         Game.CrashProtections = protections;
         if (timeUp)
             PlayerStats.instance.checkPointTime = 0;
@@ -88,7 +87,7 @@ public class RuleTests
     [Fact]
     public void CountdownReachingZeroEndsTheRun()
     {
-        JobTests.StartRun();
+        StartRun();
         Game.CrashProtections = -1;
         PlayerStats.instance.checkPointTime = 0.1f;
         PlayerLoop.Run(0.2f);
@@ -100,12 +99,12 @@ public class RuleTests
     [Fact]
     public void BrakeFromAStandstillBacksUpAndLettingGoStops()
     {
-        BikeBehaviour bike = JobTests.StartRun();
-        JobTests.Touch.brake = true;
+        BikeBehaviour bike = StartRun();
+        Touch.brake = true;
         PlayerLoop.Run(1);
         Assert.Equal(bike.backwardSpeed, bike.speed);
         Assert.True(bike.transform.position.z < 0);
-        JobTests.Touch.brake = false;
+        Touch.brake = false;
         PlayerLoop.Run(0.1f);
         Assert.Equal(0, bike.speed);
     }
@@ -126,11 +125,11 @@ public class RuleTests
     [Fact]
     public void BrakingWhileSlowingTakesTheEngineVolumeDown()
     {
-        BikeBehaviour bike = JobTests.StartRun();
-        JobTests.Touch.accelerate = true;
+        BikeBehaviour bike = StartRun();
+        Touch.accelerate = true;
         PlayerLoop.Run(3);
-        JobTests.Touch.accelerate = false;
-        JobTests.Touch.brake = true;
+        Touch.accelerate = false;
+        Touch.brake = true;
         PlayerLoop.Run(0.3f);
         Assert.True(bike.speed > 0);
         Assert.Equal(0.3f, bike.engineSound.volume, 1);
