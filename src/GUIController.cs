@@ -62,6 +62,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
 		SetUnLock (0);
 
+        GameManager.onGameStartEvent -= OnStart;
         GameManager.onGameStartEvent += OnStart;
 
     }

@@ -227,6 +227,8 @@ public class JobTests
         Game.GameMode();
         Game.MainMenu();
         Assert.True(Gui.panelMenu.activeSelf && !Gui.panelGameMode.activeSelf);
+        var onStart = (System.Action)typeof(GameManager).GetField("onGameStartEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Single(onStart.GetInvocationList(), d => d.Target == Gui);
     }
 
     [Fact]
