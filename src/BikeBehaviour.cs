@@ -254,32 +254,32 @@ public class BikeBehaviour : MonoBehaviour
     {
         if (engineSound != null)
         {
-            float maxPitch;
+            float targetVolume;
             float pitchChangeTime;
             float accelerating = PlayerInput.instance.accelerate ? 1 : PlayerInput.instance.brake ? -1 : 0;
             engineAccelSound.volume = 0;
             if (accelerating == 1 && currentAcceleration != 0)
             {
-                maxPitch = 1f;
+                targetVolume = 1f;
                 pitchChangeTime = 0.2f;
             }
             else if (accelerating == 0)
             {
-                maxPitch = 0.6f;
+                targetVolume = 0.6f;
                 pitchChangeTime = 0.2f;
             }
             else if (accelerating == -1 && currentAcceleration != 0)
             {
-                maxPitch = 0.3f;
+                targetVolume = 0.3f;
                 pitchChangeTime = 0.9f;
             }
             else
             {
                 pitchChangeTime = 0.3f;
-                maxPitch = 0.6f;
+                targetVolume = 0.6f;
             }
 
-            engineSound.volume = Mathf.SmoothDamp(engineSound.volume, maxPitch * 1f, ref engineVolumeChangeVel, 0.1f);
+            engineSound.volume = Mathf.SmoothDamp(engineSound.volume, targetVolume * 1f, ref engineVolumeChangeVel, 0.1f);
 
             // Pitch grows within each gear and drops at each gear change. The 0.2 * currentGear
             // term raises the baseline by 0.2/39.4 * 0.5 per gear. For example, gearSpeed 19.7 in
