@@ -22,7 +22,7 @@ public class Minimap : MonoBehaviour {
 		{
 			// Markers sit 40 units above each checkpoint so the minimap camera sees them over the
 			// ground.
-			GameObject cb = Instantiate(checkpointPrefab, checkpoint.transform.position + Vector3.up * 40, checkpointPrefab.transform.rotation) as GameObject;
+			GameObject cb = Instantiate(checkpointPrefab, checkpoint.transform.position + Vector3.up * 40, checkpointPrefab.transform.rotation);
 			
 			cb.transform.parent = transform;
 			cb.transform.localScale = new Vector3(0.04f, 0.04f, 0.04f);
